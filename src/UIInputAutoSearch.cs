@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class UIInputAutoSearch : UIInput
+{
+
+	void Start ()
+	{
+	
+	}
+	
+	void Update ()
+	{
+	
+	}
+}
