@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using FacebookSocial;
+using static FacebookSocial;
 using System;
 using JsonExtensions = Prime31.JsonExtensions;
 

@@ -107,7 +107,7 @@ public class Game : MonoBehaviour
 		}
 	}
 	
-	public void OnLoadingData (bool isLoading, string msg)
+	public void OnLoadingData (bool isLoading, string msg = "")
 	{			
 		loadingObject.SetActive(isLoading);
 		

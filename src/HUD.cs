@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using P31RestKit;
+using com.adjust.sdk;
 
 /// <summary>
 /// Runs the in-game screen: countdown, tap scoring with perfect-streak bonuses, pausing, and the
@@ -278,7 +278,7 @@ public class HUD : MonoBehaviour
 		SetRowing ("default");
 		///////// DISABLE TRACKER TWEENER.
 		tweentracker.enabled = false;
-		yield return this.StartCoroutine(Game.Manager.SetTransition(Transition.Animation.RightToLeft));
+		yield return this.StartCoroutine(Game.Manager.SetTransition(0));
 		yield return this.StartCoroutine(this.StartCountDown(true));
 		tweentracker.enabled = true;
 
@@ -441,12 +441,12 @@ public class HUD : MonoBehaviour
 
 
 
-								Game.Manager.OnMessage("", topScore, GameManager.TypeofMessage.Close, () =>
+								Game.Manager.OnMessage("", topScore, TypeofMessage.Close, () =>
 								                       {
 									if(isLoading)
 										return;
 									
-									Game.Manager.LoadScene(Game.LoadLevel.Menu, 0.8f, 0);
+									Game.Manager.LoadScene(1, 0.8f, 0);
 									isLoading = true;
 								});
 							}
@@ -480,9 +480,9 @@ public class HUD : MonoBehaviour
 							{
 								playAgainSprite.color = Color.gray;
 							}
-                            // The team's status follows canPlay: Playing when more runs are
-                            // allowed, otherwise UnRanked.
-                            Game.Manager.currentTeam.status = canPlay?TeamStatus.Playing: TeamStatus.UnRanked;
+                            // The team's status follows canPlay: play when more runs are
+                            // allowed, otherwise played.
+                            Game.Manager.currentTeam.status = canPlay?TeamStatus.play: TeamStatus.played;
 							this.teamTotalScore.text = topScore;
 							// Get Team Ranking and Score
 							StartCoroutine(WebServices.Instance._GetTeamScore(Game.Manager.currentTeam.id_team, 
@@ -777,7 +777,7 @@ public class HUD : MonoBehaviour
 			Time.timeScale = 1;
 		}
 		
-		Game.Manager.LoadScene(Game.LoadLevel.Menu, 0.8f, 0);
+		Game.Manager.LoadScene(1, 0.8f, 0);
 		this.isLoading = true;
 	}
 	
@@ -786,7 +786,7 @@ public class HUD : MonoBehaviour
 		if(this.isLoading) 
 			return;
 		
-		Game.Manager.LoadScene(Game.LoadLevel.Game, 0.8f, Transition.Animation.UpDown);
+		Game.Manager.LoadScene(2, 0.8f, 2);
 		this.isLoading = true;
 	}
     
@@ -794,7 +794,7 @@ public class HUD : MonoBehaviour
 	{
 		if(Application.internetReachability == NetworkReachability.NotReachable)
 		{
-			Game.Manager.OnMessage("Connection Error", "Internet Connection is needed.", GameManager.TypeofMessage.Close);
+			Game.Manager.OnMessage("Connection Error", "Internet Connection is needed.", TypeofMessage.Close, null);
 			return;
 		}
 		
@@ -834,7 +834,7 @@ public class HUD : MonoBehaviour
 			if(success && !bonusAcquiredOnce)
 			{
 				Game.Manager.bonusSeconds = 5;
-				Game.Manager.OnMessage(string.Empty, "5 extra bonus seconds has been added to your account! Enjoy your extended playtime!", GameManager.TypeofMessage.Ok, ()=>
+				Game.Manager.OnMessage(string.Empty, "5 extra bonus seconds has been added to your account! Enjoy your extended playtime!", TypeofMessage.Ok, ()=>
 				{
 					Game.Manager.OnLoadingData(false);
 					Application.OpenURL("http://regatta-game.example");
@@ -842,7 +842,7 @@ public class HUD : MonoBehaviour
 			}
 			else
 			{
-				Game.Manager.OnMessage(string.Empty, "You've already claimed the bonus time for this "+ messageText +".", GameManager.TypeofMessage.Ok, () =>
+				Game.Manager.OnMessage(string.Empty, "You've already claimed the bonus time for this "+ messageText +".", TypeofMessage.Ok, () =>
 				                       {
 					Application.OpenURL("http://regatta-game.example");
 					Game.Manager.OnLoadingData(false);
@@ -866,13 +866,13 @@ public class HUD : MonoBehaviour
 		
 		if(Application.internetReachability == NetworkReachability.NotReachable)
 		{
-			Game.Manager.OnMessage("Connection Error", "Internet Connection is needed for Team Play mode", GameManager.TypeofMessage.Close);
+			Game.Manager.OnMessage("Connection Error", "Internet Connection is needed for Team Play mode", TypeofMessage.Close, null);
 			return;
 		}
 		
 		// Tells the menu scene to open team creation on load.
 		Game.Manager.isCreateTeam = true;
-		Game.Manager.LoadScene(Game.LoadLevel.Menu, 0.8f,0 );
+		Game.Manager.LoadScene(1, 0.8f,0 );
 		this.isLoading = true;
 	}
 }

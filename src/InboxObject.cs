@@ -1,5 +1,4 @@
 using UnityEngine;
-using Soomla.Profile;
 
 /// <summary>
 /// One inbox row; id is its index into both WebServices.Instance.messages and
@@ -111,7 +110,7 @@ public class InboxObject : MonoBehaviour
 	
 	public void AcceptInvite ()
 	{		
-		if(messageReference.gameType == GameType.game)
+		if(messageReference.gameType == GameType.team)
 		{
 			WebServices.Instance.InviteAction(teamID, InviteAction.updateJoin);
 		
@@ -156,14 +155,14 @@ public class InboxObject : MonoBehaviour
 		
 		Game.Manager.OnLoadingData(true, "Please wait...");
 		
-		WebServices.Instance.CanUserPlay (messageReference.gameType, messageReference.gameType == GameType.game ? messageReference.teamID : null, 
+		WebServices.Instance.CanUserPlay (messageReference.gameType, messageReference.gameType == GameType.team ? messageReference.teamID : null, 
 			messageReference.gameType == GameType.challenge ? messageReference.challengeID : null, delegate (bool canPlay, int opponentScore, string msg) {
 				
 			Game.Manager.OnLoadingData(false, string.Empty);
 
 			if(canPlay)
 			{
-				if(messageReference.gameType == GameType.game)
+				if(messageReference.gameType == GameType.team)
 				{
 					bool played = false;
 				
@@ -212,7 +211,7 @@ public class InboxObject : MonoBehaviour
 	
 	public void DeclineInvite ()
 	{
-		if(messageReference.gameType == GameType.game)
+		if(messageReference.gameType == GameType.team)
 		{
 			WebServices.Instance.InviteAction(teamID, InviteAction.declineJoin);
 		

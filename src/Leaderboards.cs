@@ -1,5 +1,4 @@
 using UnityEngine;
-using Soomla.Profile;
 
 /// <summary>
 /// Switches between the solo and team leaderboards; both require a valid Facebook session.

@@ -77,7 +77,7 @@ public class Menu : MonoBehaviour {
 	void Start() {
 		theExecutioner.SetActive(false);
 		if (Game.Manager.NextScene > 0) {
-			StartCoroutine(Game.Manager.SetTransition(Game.Screen.Type.FadeOut));
+			StartCoroutine(Game.Manager.SetTransition(0));
 		}
 		
 		// Set after the check above, so the fade-out only runs when an earlier scene had already
@@ -87,7 +87,7 @@ public class Menu : MonoBehaviour {
 		StartCoroutine(CheckIfChallenge());
 	}
 
-	private void OnEnabled()
+	private void OnEnable()
 	{
 		teamNameNotice.text = string.Empty;
 	}
@@ -122,7 +122,7 @@ public class Menu : MonoBehaviour {
 		}
 		
 		// exit out of the app
-		if (Input.GetKey(KeyCode.Escape) && Game.Manager.menu == MenuState.Home) 
+		if (Input.GetKey(KeyCode.Escape) && Game.Manager.menu == MenuState.MainMenu) 
 			Application.Quit();
 	}
 
@@ -143,7 +143,7 @@ public class Menu : MonoBehaviour {
 		solo_play_lock = true;
 		
 		Game.Manager.mode = Mode.Solo;
-		Game.Manager.LoadScene(Game.ID.Loading, 0.8f, Game.Screen.Type.FadeInFadeOut);
+		Game.Manager.LoadScene(2, 0.8f, 0);
 	}
 
 	//Challenge Menu

@@ -35,8 +35,8 @@ public class WebServicesMessages {
 		name = sendername;
 		wasRead = read;
 		challengeID = challenge_id;
-		// Any value other than "team", including null, becomes a multi game.
-		gameType = (gametype == "team")? GameType.team : GameType.multi;
+		// Any value other than "team", including null, becomes a challenge game.
+		gameType = (gametype == "team")? GameType.team : GameType.challenge;
 		
 		// Unrecognised or null message types fall through to play, so unknown server values never
 		// fail to parse.
