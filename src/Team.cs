@@ -350,6 +350,8 @@ public class Team : MonoBehaviour
 			yield return new WaitForEndOfFrame();
 		}
 		
+		PopulateTeamObjects();
+		
 		StopCoroutine("IRefreshFromCreatePage");
 	}
 	
