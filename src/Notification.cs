@@ -9,6 +9,8 @@ public class NotificationDate
 }
 public class Notification : MonoBehaviour
 {
+		public NotificationDate[] notifications;
+
 		void Start ()
 		{
 				
@@ -17,6 +19,8 @@ public class Notification : MonoBehaviour
 		void SetNotifications ()
 		{
 				
+				foreach (NotificationDate n in notifications)
+						LocalNotifications.Schedule(n.alertBody, DateTime.Parse(n.date, System.Globalization.CultureInfo.InvariantCulture));
 		}
 	/// <summary>
 	/// Runs SetNotifications only when the app goes into pause, not when it resumes.
