@@ -36,13 +36,6 @@ namespace Prime31
 			});
 		}
 
-		public static void logout()
-		{
-			FacebookManager manager = FacebookManager.Find(false);
-			if (manager != null)
-				manager.sessionValid = false;
-		}
-
 		// completionHandler gets (error, result); result is the decoded Graph answer.
 		public static void graphRequest(string path, HTTPMethod method, Dictionary<string, string> parameters, Action<string, object> completionHandler)
 		{
