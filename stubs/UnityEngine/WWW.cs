@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 
@@ -18,6 +19,8 @@ namespace UnityEngine
 	public sealed class WWW
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(15) };
+		// Hosts whose name did not resolve fail again at once, as a resolver's negative cache does.
+		static readonly Dictionary<string, string> unresolved = new Dictionary<string, string>();
 		readonly Task task;
 		string contentType;
 
@@ -36,6 +39,13 @@ namespace UnityEngine
 				task = Task.CompletedTask;
 				return;
 			}
+			lock (unresolved)
+				if (unresolved.TryGetValue(new Uri(url).Host, out string failure))
+				{
+					error = failure;
+					task = Task.CompletedTask;
+					return;
+				}
 			task = Send(form);
 			Host.requests.Add(this);
 		}
@@ -56,6 +66,9 @@ namespace UnityEngine
 			catch (Exception e)
 			{
 				error = e.InnerException?.Message ?? e.Message;
+				if (e.InnerException is SocketException s && s.SocketErrorCode == SocketError.HostNotFound)
+					lock (unresolved)
+						unresolved[new Uri(url).Host] = error;
 			}
 		}
 
