@@ -63,8 +63,8 @@ public class Inbox : MonoBehaviour {
             			
 					o.messageReference = WebServices.Instance.messages[i];
 					inbox_objects.Add(o);
-					// id is the index into WebServices.Instance.messages at build time. It holds
-					// only until the list changes, and the next rebuild reassigns it.
+					// id is the index into WebServices.Instance.messages. A delete renumbers the
+					// rows after it, and the next rebuild reassigns it.
 					o.id = i;
 					o.messageID = WebServices.Instance.messages[i].id_message;
 				}

@@ -245,6 +245,10 @@ public class InboxObject : MonoBehaviour
 
 		WebServices.Instance.messages.RemoveAt(id);		
 	
+		// The rows after this one move up a place in both lists.
+		for(int i = id; i < Inbox.manager.inbox_objects.Count; i++)
+			Inbox.manager.inbox_objects[i].id = i;
+		
 		Destroy (gameObject);
 		
 		Inbox.manager.table.Reposition();

@@ -129,6 +129,8 @@ public class MenuJobTests
 			game.Run("call Delete#2 OnPress true", "wait 0.5");
 			Assert.Equal(3, WebServices.Instance.messages.Count);
 			Assert.Equal(3, Inbox.manager.inbox_objects.Count);
+			game.Run("call InboxRow(Clone)#3 OnClick");
+			Assert.True(WebServices.Instance.messages[2].wasRead);
 			game.Run("call InboxRow(Clone) OnClick", "call InboxRow(Clone)/Messages/play/Box/Play OnPress true", "wait 6");
 			Assert.Equal(2, Application.loadedLevel);
 			Assert.Equal(Mode.Team, Game.Manager.mode);
