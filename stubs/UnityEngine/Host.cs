@@ -227,10 +227,12 @@ namespace UnityEngine
 			}
 			GameObject go = (GameObject)obj;
 			List<GameObject> tree = Tree(go).ToList();
-			foreach (GameObject g in tree) foreach (Component comp in g.components.ToArray()) DestroyNow(comp);
+			foreach (GameObject g in tree)
+				foreach (Component comp in g.components.ToArray())
+					if (!(comp is Transform)) DestroyNow(comp);
 			foreach (GameObject g in tree)
 			{
-				g.destroyed = true;
+				g.destroyed = g.transform.destroyed = true;
 				objects.Remove(g);
 			}
 			if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
