@@ -4,20 +4,15 @@ using UnityEngine;
 public abstract class UITweener : MonoBehaviour
 {
 	public enum Method { Linear, EaseIn, EaseOut, EaseInOut, BounceIn, BounceOut }
-	public enum Style { Once, Loop, PingPong }
 	public delegate void OnFinished (UITweener tween);
 
 	public Method method = Method.Linear;
-	public Style style = Style.Once;
 	public bool ignoreTimeScale = true;
-	public float delay = 0f;
 	public float duration = 1f;
 	public GameObject eventReceiver;
 	public string callWhenFinished;
 	public OnFinished onFinished;
 
-	bool mStarted;
-	float mStartTime;
 	float mLast;
 	float mDuration;
 	float mAmountPerDelta = 1f;
@@ -25,7 +20,7 @@ public abstract class UITweener : MonoBehaviour
 
 	float Now { get { return ignoreTimeScale ? Time.realtimeSinceStartup : Time.time; } }
 
-	public float amountPerDelta
+	float amountPerDelta
 	{
 		get
 		{
@@ -38,30 +33,14 @@ public abstract class UITweener : MonoBehaviour
 		}
 	}
 
-	public float tweenFactor { get { return mFactor; } }
-
 	protected void OnEnable () { mLast = Now; }
-	protected void OnDisable () { mStarted = false; }
 
 	protected void Update ()
 	{
 		float now = Now, delta = Mathf.Max(0f, now - mLast);
 		mLast = now;
-		if (!mStarted) { mStarted = true; mStartTime = now + delay; }
-		if (now < mStartTime) return;
-
 		mFactor += amountPerDelta * delta;
-		if (style == Style.Loop)
-		{
-			if (mFactor > 1f) mFactor -= Mathf.Floor(mFactor);
-		}
-		else if (style == Style.PingPong)
-		{
-			if (mFactor > 1f) { mFactor = 1f - (mFactor - Mathf.Floor(mFactor)); mAmountPerDelta = -mAmountPerDelta; }
-			else if (mFactor < 0f) { mFactor = -mFactor; mFactor -= Mathf.Floor(mFactor); mAmountPerDelta = -mAmountPerDelta; }
-		}
-
-		if (style == Style.Once && (mFactor > 1f || mFactor < 0f))
+		if (mFactor > 1f || mFactor < 0f)
 		{
 			mFactor = Mathf.Clamp01(mFactor);
 			Sample(mFactor, true);
@@ -108,7 +87,6 @@ public abstract class UITweener : MonoBehaviour
 	// Back to the start of the current direction.
 	public void Reset ()
 	{
-		mStarted = false;
 		mFactor = mAmountPerDelta < 0f ? 1f : 0f;
 		Sample(mFactor, false);
 	}

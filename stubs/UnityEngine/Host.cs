@@ -373,12 +373,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		internal static void Guard(Action action)
-		{
-			try { action(); }
-			catch (Exception e) { Report(e); }
-		}
-
 		// A script's exception is printed and the frame goes on, as in the engine.
 		internal static void Report(Exception e)
 		{
@@ -410,8 +404,6 @@ namespace UnityEngine
 		{
 			invokes.Add(new Invocation { owner = owner, name = name, time = Time.time + delay });
 		}
-
-		internal static void CancelInvokes(MonoBehaviour owner) { invokes.RemoveAll(i => i.owner == owner); }
 
 		class Invocation
 		{
@@ -477,6 +469,5 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
 	}
 }

@@ -26,7 +26,7 @@ namespace UnityEngine
 
 		public string url { get; private set; }
 		public string error { get; private set; }
-		public byte[] bytes { get; private set; }
+		byte[] bytes;
 
 		public WWW(string url) : this(url, null) { }
 
