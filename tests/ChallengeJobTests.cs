@@ -9,7 +9,7 @@ public class ChallengeJobTests
 
 	static string SignIn(Session game)
 	{
-		return Crew.SignIn(game, "Challenge", "ChallengeAFriend/ConnectNotice/Connect");
+		return Flow.LogIn(game, "Challenge", "ChallengeAFriend/ConnectNotice/Connect");
 	}
 
 	static string Label(Session game, string name)
@@ -39,14 +39,14 @@ public class ChallengeJobTests
 	[Fact]
 	public void ChallengePickerSaysWhenNoFriendIsLeft()
 	{
-		using (Session game = new Session(Crew.Player("100050 Lone Rower")))
+		using (Session game = new Session(Flow.Player("100050 Lone Rower")))
 		{
 			SignIn(game);
 			Assert.Contains("You have no friends to challenge!", game.Run("call ChallengeAFriend/Content/Friends OnPress true", "wait 0.5"));
 			game.Run("call Game/Message/Ok OnPress true", "wait 0.5");
 			Assert.Equal("ChallengeAFriend", Transition.manager.active_node);
 
-			game.SignInAs(Crew.Player("100051 Sam Paddler", "100001 Marco Santos"));
+			game.SignInAs(Flow.Player("100051 Sam Paddler", "100001 Marco Santos"));
 			SignIn(game);
 			game.Run("call ChallengeAFriend/Content/Friends OnPress true", "wait 0.5", "call " + Grid + "Friend0 OnClick",
 				"call Game/Message/OkCancel/Ok OnPress true", "wait 0.5", "call BackToChallengeMenu/Back OnPress true", "wait 0.5");
@@ -95,14 +95,14 @@ public class ChallengeJobTests
 			game.Run("call Game/Message/Ok OnPress true", "wait 0.5");
 			Assert.Equal("ChallengeAFriend", Transition.manager.active_node);
 
-			Crew.Post("save_user", "id_user", "100002", "fname", "Ana", "lname", "Reyes");
-			Crew.Post("post_score", "id_user", "100002", "score", "640", "type", "solo");
+			Flow.Post("save_user", "id_user", "100002", "fname", "Ana", "lname", "Reyes");
+			Flow.Post("post_score", "id_user", "100002", "score", "640", "type", "solo");
 			game.Run("call ChallengeAFriend/Content/Random OnPress true", "wait 0.5");
 			Assert.Equal("Ana Reyes", Label(game, "ChallengeRandom/Opponent/userNameLabel"));
 			Assert.Equal("HIGHEST SCORE - 640", Label(game, "ChallengeRandom/Opponent/totalScoreLabel"));
 			game.Run("call ChallengeRandom/Challenge OnPress true", "wait 0.5");
 			Assert.Equal("BackToChallengeMenu", Transition.manager.active_node);
-			Assert.Contains("Marco Santos", Crew.Post("user_challenges", "id_user", "100002", "type", "random"));
+			Assert.Contains("Marco Santos", Flow.Post("user_challenges", "id_user", "100002", "type", "random"));
 			Assert.Equal(0, Host.ErrorCount);
 		}
 	}
@@ -114,8 +114,8 @@ public class ChallengeJobTests
 		for (int i = 0; i < players.Length; i++)
 		{
 			string[] p = players[i].Split(' ');
-			Crew.Post("save_user", "id_user", p[0], "fname", p[1], "lname", p[2]);
-			ids[i] = ((Dictionary<string, object>)Json.decode(Crew.Post("save_challenge", "id_user", p[0], "id_opponent", "100001", "type", type)))["id_challenge"].ToString();
+			Flow.Post("save_user", "id_user", p[0], "fname", p[1], "lname", p[2]);
+			ids[i] = ((Dictionary<string, object>)Json.decode(Flow.Post("save_challenge", "id_user", p[0], "id_opponent", "100001", "type", type)))["id_challenge"].ToString();
 		}
 		return ids;
 	}
@@ -137,7 +137,7 @@ public class ChallengeJobTests
 
 			game.Run("call " + Row + "/Playable/Play OnPress true", "wait 6", "call HUD AddScore 16", "call HUD AddScore 16", "call HUD AddScore 16", "wait 31");
 			Assert.Equal("Play again to better your score or share your score with friends!", Label(game, "HUD/SoloPanel/Message"));
-			Crew.Post("save_challenge_score", "id_user", "100002", "id_challenge", ids[0], "score", "120");
+			Flow.Post("save_challenge_score", "id_user", "100002", "id_challenge", ids[0], "score", "120");
 			game.Run("call HUD/SoloPanel/Menu OnPress true", "wait 4");
 			Assert.Equal("ChallengeManager", Transition.manager.active_node);
 			game.Run("call " + Row + "/Playable/Scores OnPress true", "wait 0.5");
@@ -156,8 +156,8 @@ public class ChallengeJobTests
 		{
 			SignIn(game);
 			string[] ids = ChallengedBy("invite", "100002 Ana Reyes", "100003 Ben Tan", "100004 Carla Lim");
-			for (int i = 1; i < 3; i++) Crew.Post("accept_challenge", "id_user", "100001", "id_challenge", ids[i]);
-			for (int i = 0; i < 3; i++) Crew.Post("save_challenge_score", "id_user", "100001", "id_challenge", ids[2], "score", "50");
+			for (int i = 1; i < 3; i++) Flow.Post("accept_challenge", "id_user", "100001", "id_challenge", ids[i]);
+			for (int i = 0; i < 3; i++) Flow.Post("save_challenge_score", "id_user", "100001", "id_challenge", ids[2], "score", "50");
 			game.Run("call ChallengeAFriend/Content/MyChallenges OnPress true", "wait 0.5");
 			string[] buttons = { "Pending", "Play", "ViewScore" };
 			for (int row = 1; row <= 3; row++)

@@ -20,13 +20,13 @@ public class MenuPageTests
 	// Ana (640) on the solo board; Ana's team, without Marco, on the team board.
 	static void Boards()
 	{
-		Crew.Post("save_user", "id_user", "100002", "fname", "Ana", "lname", "Reyes");
-		Crew.Post("post_score", "id_user", "100002", "score", "640", "type", "solo");
-		Crew.Post("post_score", "id_user", "100001", "score", "300", "type", "solo");
-		Crew.Post("create_team", "id_user", "100002", "name", "Kingfishers", "members", "100003,100004,100005");
+		Flow.Post("save_user", "id_user", "100002", "fname", "Ana", "lname", "Reyes");
+		Flow.Post("post_score", "id_user", "100002", "score", "640", "type", "solo");
+		Flow.Post("post_score", "id_user", "100001", "score", "300", "type", "solo");
+		Flow.Post("create_team", "id_user", "100002", "name", "Kingfishers", "members", "100003,100004,100005");
 		string[] members = { "100003", "100004", "100005" };
-		foreach (string m in members) Crew.Post("invite_action", "id_user", m, "id_team", "1", "action", "accept");
-		foreach (string m in members) Crew.Post("post_score", "id_user", m, "score", "100", "type", "team", "id_team", "1");
+		foreach (string m in members) Flow.Post("invite_action", "id_user", m, "id_team", "1", "action", "accept");
+		foreach (string m in members) Flow.Post("post_score", "id_user", m, "score", "100", "type", "team", "id_team", "1");
 	}
 
 	[Fact]
@@ -34,7 +34,7 @@ public class MenuPageTests
 	{
 		using (Session game = new Session())
 		{
-			Crew.SignIn(game);
+			Flow.LogIn(game);
 			Boards();
 			string solo = game.Run("call PlayTeamPage/Back OnPress true", "wait 0.5", "call MainMenu/Leaderboards OnPress true", "wait 0.5");
 			Assert.Equal("Leaderboards", Transition.manager.active_node);
@@ -57,12 +57,12 @@ public class MenuPageTests
 	{
 		using (Session game = new Session())
 		{
-			Crew.SignIn(game);
+			Flow.LogIn(game);
 			Boards();
 			game.Run("call PlayTeamPage/Back OnPress true", "wait 0.5", "call MainMenu/Leaderboards OnPress true", "wait 10");
 			Assert.Contains("TeamBoardRow(Clone)/player", game.Run("call Leaderboards/TeamTab OnPress true"));
-			Crew.Post("save_user", "id_user", "100003", "fname", "Ben", "lname", "Tan");
-			Crew.Post("post_score", "id_user", "100003", "score", "900", "type", "solo");
+			Flow.Post("save_user", "id_user", "100003", "fname", "Ben", "lname", "Tan");
+			Flow.Post("post_score", "id_user", "100003", "score", "900", "type", "solo");
 			Assert.DoesNotContain("BoardRow", game.Run("wait 19", "call Leaderboards/SoloTab OnPress true"));
 			string late = game.Run("wait 1.2", "call Leaderboards/TeamTab OnPress true", "wait 0.3", "call Leaderboards/SoloTab OnPress true");
 			Assert.Contains("SoloBoardRow(Clone)/player: Ben Tan", late);
@@ -79,7 +79,7 @@ public class MenuPageTests
 	{
 		using (Session game = new Session())
 		{
-			Crew.SignIn(game);
+			Flow.LogIn(game);
 			HowToWin how = game.Get<HowToWin>("Instructions");
 			game.Run("call PlayTeamPage/HowToWin OnPress true", "wait 0.5");
 			Assert.Equal("Instructions", Transition.manager.active_node);
@@ -156,12 +156,12 @@ public class MenuPageTests
 			Assert.Contains("You need to connect your Facebook to access this feature.", game.Run("call MainMenu/Scanner OnPress true"));
 			Assert.False(QRScanner.IsOpen);
 			game.Run("call Game/Message/Ok OnPress true");
-			Crew.SignIn(game);
+			Flow.LogIn(game);
 			string scans = game.Run("call PlayTeamPage/Back OnPress true", "wait 0.5", "call MainMenu/Scanner OnPress true", "scan CODE-7",
 				"call Game/Message/Close OnPress true", "scan CODE-7");
 			Assert.Contains("label Game/Message/Text: 5 bonus seconds have been added!", scans);
 			Assert.Contains("label Game/Message/Text: You have already used this code.", scans);
-			Assert.Contains("\"seconds\":5", Crew.Post("qr_bonus", "id_user", "100001"));
+			Assert.Contains("\"seconds\":5", Flow.Post("qr_bonus", "id_user", "100001"));
 			Assert.Contains("scanner closed", game.Run("call Game/Message/Close OnPress true", "call Scanner/Close OnPress true"));
 			Assert.Equal(0, Host.ErrorCount);
 		}
