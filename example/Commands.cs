@@ -71,7 +71,8 @@ public static class Commands
 				QRScanner.Scan(rest);
 				break;
 			case "show":
-				Show();
+				if (words.Count > 1) Show(words[1]);
+				else Show();
 				return true;
 			case "quit":
 				return false;
@@ -202,5 +203,30 @@ public static class Commands
 			if (root.GetComponent<TransitionNode>() != null && root.localPosition != Vector3.zero) continue;
 			Host.Print("text " + Host.PathOf(go) + ": " + label.text);
 		}
+	}
+
+	// One object as the screen shows it: visible or hidden, its local position and scale, a
+	// widget's colour and whether a camera is on.
+	public static void Show(string name)
+	{
+		GameObject go = Find(name);
+		if (go == null)
+		{
+			Fail("no object " + name);
+			return;
+		}
+		Transform t = go.transform;
+		string line = "object " + Host.PathOf(go) + ": " + (go.activeInHierarchy ? "visible" : "hidden")
+			+ ", position " + Text(t.localPosition) + ", scale " + Text(t.localScale);
+		UIWidget widget = go.GetComponent<UIWidget>();
+		if (widget != null) line += ", colour " + widget.color;
+		Camera camera = go.GetComponent<Camera>();
+		if (camera != null) line += ", camera " + (camera.enabled && go.activeInHierarchy ? "on" : "off");
+		Host.Print(line);
+	}
+
+	static string Text(Vector3 v)
+	{
+		return string.Format(CultureInfo.InvariantCulture, "({0:0.###}, {1:0.###}, {2:0.###})", v.x, v.y, v.z);
 	}
 }
