@@ -285,6 +285,9 @@ public class Game : MonoBehaviour
 			cancelAction = null;
 		}
 		
+		// A cancelled pop-up's confirm action must not run on a later pop-up.
+		popUpAction = null;
+		
 		OffMessage();
 	}
 
@@ -304,10 +307,9 @@ public class Game : MonoBehaviour
 			OffMessage();
 		}
 		
+		// A confirmed pop-up drops its cancel action without running it.
 		if(cancelAction != null)
 		{
-			cancelAction();	
-			
 			cancelAction = null;
 			
 			OffMessage();
@@ -578,7 +580,7 @@ public class Game : MonoBehaviour
 			isloadinganim = false;
 			
 			// Team mode fetches QR bonus seconds first, and user bonus seconds only when the team
-			// bonus is 0; a failed request never loads the scene.
+			// bonus is 0; a failed request still loads the scene, with the seconds already held.
 			if(Mode.Team == Manager.mode)
 			{
 				WebServices.Instance.GetQRCodeBonusSeconds (delegate(bool successQR){
@@ -592,12 +594,14 @@ public class Game : MonoBehaviour
 						else
 						{
 							WebServices.Instance.GetUserBonusSeconds (delegate (bool successUser) {
-								if(successUser)
-								{
-									StartCoroutine(this.NowLoading());
-								}
+								StartCoroutine(this.NowLoading());
 							});
 						}
+					}
+					
+					else
+					{
+						StartCoroutine(this.NowLoading());
 					}
 				});
 			}

@@ -454,7 +454,8 @@ public class HUD : MonoBehaviour
 							{
 								WebServices.Instance.GetScore( (highestScore, myhighest, rank ) => {
 									this.yourHighestScore.text = myhighest;
-									PlayerPrefs.SetInt("HighestScore", int.Parse(myhighest));
+									// A player without a server best has an empty one: 0.
+									PlayerPrefs.SetInt("HighestScore", int.Parse(string.IsNullOrEmpty(myhighest) ? "0" : myhighest));
 									
 								});
 							}
@@ -731,7 +732,7 @@ public class HUD : MonoBehaviour
 	/// </summary>
 	void buildingPerspective(GameObject buildingObj, string type = "none")
 	{
-		Vector2 scale = buildingObj.transform.localScale;
+		Vector3 scale = buildingObj.transform.localScale;
 		
 		if(type == "left")
 		{

@@ -86,9 +86,8 @@ public class MapController : MonoBehaviour {
 					dragPanel.enabled = false;
 					midPoint = new Vector2((Input.GetTouch(0).position.x + Input.GetTouch(1).position.x)/2, 
 										   (Input.GetTouch(0).position.y + Input.GetTouch(1).position.y)/2);
-					// The world point under the midpoint between the fingers is negated and used
-					// as the zoom pivot.
-					midPoint = -(mapCamera.ScreenToWorldPoint(midPoint));
+					// The world point under the midpoint between the fingers is the zoom pivot.
+					midPoint = mapCamera.ScreenToWorldPoint(midPoint);
 					curDist = Input.GetTouch(0).position - Input.GetTouch(1).position;
 					// Taking this frame's delta off each position gives last frame's finger
 					// separation. Comparing it with curDist tells a spread from a squeeze.

@@ -5,7 +5,7 @@ public class TransitionObjects
 {
 	/// <summary>
 	/// Pairs a name with a transition node; a call while the node is tweening is ignored, and the
-	/// callback is then never called.
+	/// callback is then called at once, so the caller's count still ends.
 	/// </summary>
 	public string object_name;
 	public TransitionNode object_transition;
@@ -19,7 +19,11 @@ public class TransitionObjects
 	
 	public void ToggleRelations (System.Action callback)
 	{
-		if(object_transition.isTweening) return;
+		if(object_transition.isTweening)
+		{
+			callback();
+			return;
+		}
 		
 		object_transition.ToggleTransition(callback);
 	}

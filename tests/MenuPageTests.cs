@@ -133,6 +133,7 @@ public class MenuPageTests
 			game.Run("call MainMenu/Map OnPress true", "wait 0.5", Spread);
 			Assert.True(camera.enabled);
 			Assert.Equal(0.6f, scaler.localScale.x, 3);
+			Assert.Equal(150f, scaler.position.x, 3);
 			for (int i = 0; i < 10; i++) game.Run(Spread);
 			Assert.Equal(1f, scaler.localScale.x, 3);
 			game.Run(Squeeze);

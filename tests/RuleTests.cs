@@ -71,6 +71,23 @@ public class RuleTests
 		}
 	}
 
+	// A pop-up's Ok runs only its confirm action and Cancel only its cancel action; neither is left for a later one.
+	[Fact]
+	public void MessagePopUpRunsOnlyTheActionOfThePressedButton()
+	{
+		using (Session game = new Session())
+		{
+			string ran = "";
+			Game.Manager.OnMessage("", "Sure?", TypeofMessage.OkCancel, () => ran += "ok ", () => ran += "cancel ");
+			game.Run("call Game/Message/OkCancel/Ok OnPress true", "wait 0.5");
+			Game.Manager.OnMessage("", "Sure?", TypeofMessage.OkCancel, () => ran += "ok ");
+			game.Run("call Game/Message/OkCancel/Cancel OnPress true", "wait 0.5");
+			Game.Manager.OnMessage(true, "Saved.");
+			game.Run("call Game/Message/OkCancel/Ok OnPress true");
+			Assert.Equal("ok ", ran);
+		}
+	}
+
 	[Fact]
 	public void MessageTypesMapFromTheServerValues()
 	{

@@ -25,4 +25,16 @@ public class TeamRunTests
 			Assert.Equal(0, Host.ErrorCount);
 		}
 	}
+
+	[Fact]
+	public void TeamRunStillLoadsWhenTheBonusRequestFails()
+	{
+		using (Session game = new Session())
+		{
+			Flow.CompleteTeam(game);
+			game.Run("call PlayTeamPage/Back OnPress true", "wait 0.5", "call MainMenu/Inbox OnPress true", "wait 0.5", "call InboxRow(Clone) OnClick",
+				"call InboxRow(Clone)/Messages/play/Box/Play OnPress true", "wait 0.3", "net off", "wait 2");
+			Assert.Equal(2, Application.loadedLevel);
+		}
+	}
 }
