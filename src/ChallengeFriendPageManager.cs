@@ -7,7 +7,7 @@ public class ChallengeFriendPageManager : MonoBehaviour {
 	
 	
 	
-	void Awake(){
+	void OnEnable(){
 		// The handler stays subscribed until OnDisable.
 		FacebookSocial.OnLoggedIn += OnFacebookLogin;
 	}

@@ -137,6 +137,7 @@ public class ChallengeManager : MonoBehaviour {
 		}
 		else lblNotification.SetActive(true);
 		
+		Game.Manager.OnLoadingData(false, string.Empty);
 	}
 	
 	/// <summary>
@@ -191,6 +192,8 @@ public class ChallengeManager : MonoBehaviour {
 					else lblRandomNotification.SetActive(true);
 			}
 			else lblRandomNotification.SetActive(true);
+			
+			Game.Manager.OnLoadingData(false, string.Empty);
 	}
 	
 	
@@ -277,8 +280,9 @@ public class ChallengeManager : MonoBehaviour {
 		}
 		
 		tableFacebookFriends.Reposition();
-		// Avatars load only after every row exists and the table has been laid out.
-		StartCoroutine(FetchProfilePicture(TabType.FacebookFriends));
+		// Avatars load only after every row exists and the table has been laid out; started by name,
+		// so a clean-up's StopCoroutine ends them.
+		StartCoroutine("FetchProfilePicture", TabType.FacebookFriends);
 		Game.Manager.OnLoadingData(false, string.Empty);
 	
 	}
@@ -298,7 +302,7 @@ public class ChallengeManager : MonoBehaviour {
 			}		
 		}
 		tableRandomPlayers.Reposition();
-		StartCoroutine(FetchProfilePicture(TabType.RandomPlayers));
+		StartCoroutine("FetchProfilePicture", TabType.RandomPlayers);
 		Game.Manager.OnLoadingData(false, string.Empty);
 		// Marks the random list loaded, so GetRandomInviteChallenges skips the request until the
 		// flag is cleared.

@@ -275,7 +275,7 @@ public class FriendObject : MonoBehaviour
 				string[] t = tokens[i].Split(seps);
 				string val = WWW.UnEscapeURL(t[0]);
 				// This is a substring test, so any parameter name containing "to" matches; the
-				// first match wins, and with no match the empty string is sent.
+				// first match wins, and with no match nothing is sent.
 				if (val.Contains("to"))
 				{
 					TO_PARAM = WWW.UnEscapeURL(t[1]);
@@ -283,15 +283,26 @@ public class FriendObject : MonoBehaviour
 				}
 			}
 
-			Game.Manager.OnLoadingData(true, "Please wait...");
-
-			WebServices.Instance.SaveChallenge(TO_PARAM, ChallengeType.invite, (success) =>
-			                                   {
+			// A dialog closed without a recipient undoes the pick, as the confirm's cancel does.
+			if (TO_PARAM == string.Empty)
+			{
 				Deselect();
-				menu.selectedFriends.Clear();
-				Game.Manager.OnLoadingData(false, string.Empty);
-				Transition.manager.TransitionPage("FriendListChallenge", "BackToChallengeMenu");
-			});
+			}
+			else
+			{
+				Game.Manager.OnLoadingData(true, "Please wait...");
+
+				WebServices.Instance.SaveChallenge(TO_PARAM, ChallengeType.invite, (success) =>
+				                                   {
+					Deselect();
+					menu.selectedFriends.Clear();
+					Game.Manager.OnLoadingData(false, string.Empty);
+					if (success)
+						Transition.manager.TransitionPage("FriendListChallenge", "BackToChallengeMenu");
+					else
+						Game.Manager.OnMessage(string.Empty, "Unexpected error occured. Please try again.", TypeofMessage.Ok, null);
+				});
+			}
 		}
 		catch (Exception error)
 		{

@@ -123,7 +123,7 @@ public class InboxObject : MonoBehaviour
 		{			
 			Game.Manager.OnLoadingData(true, "Please wait...");
 			
-			// On failure the loading overlay stays on and only the error pop-up is shown.
+			// On failure the loading overlay closes and the error pop-up is shown.
 			WebServices.Instance.AcceptChallenge(messageReference.challengeID, delegate (bool success) {
 				
 				if(success)
@@ -139,6 +139,8 @@ public class InboxObject : MonoBehaviour
 				
 				else
 				{
+					Game.Manager.OnLoadingData(false, string.Empty);
+					
 					Game.Manager.OnMessage(string.Empty, "Unexpected error occured. Please try again.", TypeofMessage.Ok, null);
 				}
 			});
@@ -147,8 +149,7 @@ public class InboxObject : MonoBehaviour
 	
 	public void PlayGame ()
 	{
-		// play_lock blocks repeat taps while the server check runs; nothing in this class clears
-		// it.
+		// play_lock blocks repeat taps while the server check runs; its answer clears it.
 		if(play_lock) return;
 		
 		play_lock = true;
@@ -158,6 +159,8 @@ public class InboxObject : MonoBehaviour
 		WebServices.Instance.CanUserPlay (messageReference.gameType, messageReference.gameType == GameType.team ? messageReference.teamID : null, 
 			messageReference.gameType == GameType.challenge ? messageReference.challengeID : null, delegate (bool canPlay, int opponentScore, string msg) {
 				
+			play_lock = false;
+			
 			Game.Manager.OnLoadingData(false, string.Empty);
 
 			if(canPlay)
@@ -261,6 +264,6 @@ public class InboxObject : MonoBehaviour
 	
 	public void CreateTeam ()
 	{
-		Transition.manager.TransitionPage("CreateTeamPage", "Leaderboards");
+		Transition.manager.TransitionPage("CreateTeamPage", "Inbox");
 	}
 }

@@ -66,14 +66,6 @@ public class Menu : MonoBehaviour {
 	public List<User> searchResult = new List<User>();
 	public List<User> selectedFriends = new List<User>();
 	
-	/// <summary>
-	/// Subscribed in Awake but removed in OnDisable, so after the menu is disabled and re-enabled a
-	/// login no longer reaches OnFacebookLogin.
-	/// </summary>
-	void Awake() {
-		FacebookSocial.OnLoggedIn += OnFacebookLogin;
-	}
-	
 	void Start() {
 		theExecutioner.SetActive(false);
 		if (Game.Manager.NextScene > 0) {
@@ -87,8 +79,13 @@ public class Menu : MonoBehaviour {
 		StartCoroutine(CheckIfChallenge());
 	}
 
+	/// <summary>
+	/// Subscribed in OnEnable and removed in OnDisable, so a menu disabled and enabled again still
+	/// reaches OnFacebookLogin.
+	/// </summary>
 	private void OnEnable()
 	{
+		FacebookSocial.OnLoggedIn += OnFacebookLogin;
 		teamNameNotice.text = string.Empty;
 	}
 	private void OnDisable()
@@ -802,8 +799,10 @@ public class Menu : MonoBehaviour {
 	{
 		if(teamName != null && teamNameNotice.text == "Team name is available" && selectedFriends.Count == 3)
 		{
-			// Both handlers unsubscribe themselves when either fires, so each attempt adds one
-			// subscription.
+			// Both handlers unsubscribe themselves when either fires; removing them first keeps a
+			// second tap before the dialog returns from adding a second subscription.
+			FacebookManager.dialogCompletedWithUrlEvent -= OnDialogCompleted;
+			FacebookManager.dialogFailedEvent -= OnDialogFailed;
 			FacebookManager.dialogCompletedWithUrlEvent += OnDialogCompleted;
 			FacebookManager.dialogFailedEvent += OnDialogFailed;
 			string[] tos = new string[3] {selectedFriends[0].fbid, selectedFriends[1].fbid, selectedFriends[2].fbid};

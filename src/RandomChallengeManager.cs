@@ -96,9 +96,9 @@ public class RandomChallengeManager : MonoBehaviour
 	
 	private void CleanUp()
 	{
-		// Stopping by name only affects coroutines started with the string form, and
-		// SetupProfileBox is started from the enumerator.
-		StopCoroutine("SetupProfileBox");
+		// SetupProfileBox is started from the enumerator, which only StopAllCoroutines stops; it is
+		// this component's only coroutine.
+		StopAllCoroutines();
 		
 		userBox.totalScoreLabel.text = string.Empty;
 		userBox.avatarImage.mainTexture = FacebookSocial.Manager.defaultProfilePic;

@@ -254,6 +254,11 @@ public class Team : MonoBehaviour
 			{
 				currentNotice = DontHaveTeams;
 			}
+			
+			else
+			{
+				currentNotice = NotifyJoinedTeam;
+			}
 		}
 			
 		// Rows are built only when the list is empty, which keeps a team from appearing twice.
@@ -308,6 +313,11 @@ public class Team : MonoBehaviour
 			if(teamJoined <= 0)
 			{
 				currentNotice = DontHaveTeams;
+			}
+			
+			else
+			{
+				currentNotice = NotifyJoinedTeam;
 			}
 		}
 		

@@ -23,7 +23,10 @@ public class ChallengeJobTests
 		using (Session game = new Session())
 		{
 			SignIn(game);
-			string pick = game.Run("call ChallengeAFriend/Content/Friends OnPress true", "wait 0.5", "type FriendListChallenge/Search TAN",
+			// A dialog closed without a recipient sends nothing.
+			game.Run("call ChallengeAFriend/Content/Friends OnPress true", "wait 0.5", "call " + Grid + "Friend1 OnDialogCompleted fbconnect://success", "wait 0.5");
+			Assert.Equal("FriendListChallenge", Transition.manager.active_node);
+			string pick = game.Run("type FriendListChallenge/Search TAN",
 				"call " + Grid + "Friend1 OnClick", "call Game/Message/OkCancel/Ok OnPress true", "wait 0.5");
 			Assert.Contains("label Game/Message/Text: Are you sure you want to challenge this user?", pick);
 			Assert.Contains("facebook: app request 1 to 100030", pick);
@@ -144,6 +147,23 @@ public class ChallengeJobTests
 			Assert.Equal("98 PTS", Label(game, "ViewScore/YourRounds/Table/Round0/scoreLabel"));
 			Assert.Equal("98 PTS", Label(game, "ViewScore/YourTotal/scoreLabel"));
 			Assert.Equal("120 PTS", Label(game, "ViewScore/OpponentTotal/scoreLabel"));
+			Assert.Equal(0, Host.ErrorCount);
+		}
+	}
+
+	// An empty tab closes the loading pop-up; a tab switch stops the other tab's avatar downloads.
+	[Fact]
+	public void ChallengeTabsCloseTheLoadingWhenEmptyAndSwitchWhileAvatarsLoad()
+	{
+		using (Session game = new Session())
+		{
+			SignIn(game);
+			game.Run("call ChallengeAFriend/Content/MyChallenges OnPress true", "wait 0.5");
+			Assert.False(game.Shown("Game/Loading"));
+			ChallengedBy("invite", "100002 Ana Reyes", "100003 Ben Tan", "100004 Carla Lim", "100005 Dan Cruz", "100006 Eva Sy", "100007 Fe Ong");
+			game.Run("call ChallengeManager/Random OnPress true", "wait 0.5");
+			Assert.False(game.Shown("Game/Loading"));
+			game.Run("call ChallengeManager/Friends OnPress true", "call ChallengeManager/Random OnPress true", "wait 0.5");
 			Assert.Equal(0, Host.ErrorCount);
 		}
 	}

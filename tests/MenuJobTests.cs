@@ -18,6 +18,12 @@ public class MenuJobTests
 			game.Run("call Leaderboards/Back OnPress true", "wait 0.5", "call MainMenu/PlayTeam OnPress true", "wait 0.5");
 			Assert.Equal("FacebookConnect", Transition.manager.active_node);
 
+			// A menu and a page disabled and enabled again still hear the login.
+			foreach (string name in new[] { "Menu", "ChallengeAFriend" })
+			{
+				Commands.Find(name).SetActive(false);
+				Commands.Find(name).SetActive(true);
+			}
 			PlayerPrefs.SetInt("HighestScore", 900);
 			game.Run("call FacebookConnect/Connect OnPress true");
 			Assert.True(game.Shown("Game/Terms"));
@@ -80,6 +86,19 @@ public class MenuJobTests
 			game.SignInAs("facebook-user.json");
 			Flow.LogIn(game);
 			Assert.Equal(3, WebServices.Instance.messages.Count);
+
+			// A challenge accepted elsewhere first: the inbox's accept fails, says so and closes the loading.
+			string id = Flow.Post("save_challenge", "id_user", "100002", "id_opponent", "100001", "type", "invite").Split('"')[5];
+			Flow.Post("accept_challenge", "id_user", "100001", "id_challenge", id);
+			game.SignInAs("facebook-user.json");
+			Flow.LogIn(game);
+			game.Run("call PlayTeamPage/Back OnPress true", "wait 0.5", "call MainMenu/Inbox OnPress true", "wait 0.5", "call InboxRow(Clone) OnClick",
+				"call InboxRow(Clone)/Messages/invite/Box/Accept OnPress true", "wait 0.5");
+			Assert.Equal("Unexpected error occured. Please try again.", game.Message());
+			Assert.False(game.Shown("Game/Loading"));
+			game.Run("call Game/Message/Ok OnPress true", "call InboxRow(Clone) CreateTeam", "wait 0.5");
+			Assert.Equal("CreateTeamPage", Transition.manager.active_node);
+			Assert.NotEqual(Vector3.zero, Commands.Find("Inbox").transform.localPosition);
 		}
 	}
 }

@@ -235,6 +235,7 @@ namespace UnityEngine
 		}
 
 		public void StopCoroutine(string methodName) { Host.StopCoroutines(this, methodName); }
+		public void StopAllCoroutines() { Host.StopCoroutines(this, null); }
 		public void Invoke(string methodName, float time) { Host.Invoke(this, methodName, time); }
 	}
 }
