@@ -308,12 +308,7 @@ public class Game : MonoBehaviour
 		}
 		
 		// A confirmed pop-up drops its cancel action without running it.
-		if(cancelAction != null)
-		{
-			cancelAction = null;
-			
-			OffMessage();
-		}
+		cancelAction = null;
 	}
 	
 	//Close the messagePopUp

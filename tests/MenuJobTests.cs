@@ -92,8 +92,7 @@ public class MenuJobTests
 			Flow.Post("accept_challenge", "id_user", "100001", "id_challenge", id);
 			game.SignInAs("facebook-user.json");
 			Flow.LogIn(game);
-			game.Run("call PlayTeamPage/Back OnPress true", "wait 0.5", "call MainMenu/Inbox OnPress true", "wait 0.5", "call InboxRow(Clone) OnClick",
-				"call InboxRow(Clone)/Messages/invite/Box/Accept OnPress true", "wait 0.5");
+			Flow.Answer(game, "Accept");
 			Assert.Equal("Unexpected error occured. Please try again.", game.Message());
 			Assert.False(game.Shown("Game/Loading"));
 			game.Run("call Game/Message/Ok OnPress true", "call InboxRow(Clone) CreateTeam", "wait 0.5");
