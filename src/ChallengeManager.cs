@@ -97,20 +97,18 @@ public class ChallengeManager : MonoBehaviour {
 		// repeated fetches do not duplicate them.
 		CleanUp();
 		
-		List<object> challengesRetrieved = new List<object>();
-		challengesRetrieved = Prime31.JsonExtensions.listFromJson(data);
+		List<object> challengesRetrieved = Prime31.JsonExtensions.listFromJson(data);
 
 		if(challengesRetrieved.Count > 0){
 			lblNotification.SetActive(false);
 			for(int i = 0; i < challengesRetrieved.Count; i++){
 				//get each challenge info
 				
-				Dictionary<string, object> dict = new Dictionary<string, object>();
 				// Each element is decoded again from its ToString as a JSON object. The keys name,
 				// id_challenge, id_user, date_created, status and id_challengee must exist, or the
 				// indexer throws. A null name becomes empty.
-				dict = Prime31.Json.decode(challengesRetrieved[i].ToString()) as Dictionary<string, object>;
-				string name = dict["name"] != null ? (string)dict["name"].ToString():string.Empty;
+				Dictionary<string, object> dict = Prime31.Json.decode(challengesRetrieved[i].ToString()) as Dictionary<string, object>;
+				string name = dict["name"] != null ? dict["name"].ToString():string.Empty;
 				
 				
 				int score = 0;
@@ -120,11 +118,11 @@ public class ChallengeManager : MonoBehaviour {
 					score = int.Parse(dict["opponent_score"].ToString());
 				}
 
-				ChallengeModel model = new ChallengeModel((string)dict["id_challenge"].ToString(), 
-							  (string)	   dict["id_user"].ToString(), 
+				ChallengeModel model = new ChallengeModel(dict["id_challenge"].ToString(), 
+							          	   dict["id_user"].ToString(), 
 						 	  			   name, 
-						 	  (string)     dict["date_created"].ToString(), 
-						 	  			   ChallengeStatusString((string)dict["status"].ToString()),
+						 	               dict["date_created"].ToString(), 
+						 	  			   ChallengeStatusString(dict["status"].ToString()),
 				 	 						this,
 										   dict["id_challengee"].ToString(),
 											score					   									);
@@ -156,17 +154,15 @@ public class ChallengeManager : MonoBehaviour {
 		// Same flow as the friend tab, but for the random-player list.
 		CleanUpRandomInvite();
 		
-		List<object> challengesRetrieved = new List<object>();
-		challengesRetrieved = Prime31.JsonExtensions.listFromJson(data);
+		List<object> challengesRetrieved = Prime31.JsonExtensions.listFromJson(data);
 			
 			if(challengesRetrieved.Count > 0){
 				lblRandomNotification.SetActive(false);
 				for(int i = 0; i < challengesRetrieved.Count; i++){
 					//get each challenge info
 				
-					Dictionary<string, object> dict = new Dictionary<string, object>();
-					dict = Prime31.Json.decode(challengesRetrieved[i].ToString()) as Dictionary<string, object>;
-					string name = dict["name"] != null ? (string)dict["name"].ToString():string.Empty;
+					Dictionary<string, object> dict = Prime31.Json.decode(challengesRetrieved[i].ToString()) as Dictionary<string, object>;
+					string name = dict["name"] != null ? dict["name"].ToString():string.Empty;
 				
 			
 					
@@ -175,11 +171,11 @@ public class ChallengeManager : MonoBehaviour {
 						score = int.Parse(dict["opponent_score"].ToString());
 					}
 				
-					ChallengeModel model = new ChallengeModel((string)dict["id_challenge"].ToString(), 
-							  (string)	   dict["id_user"].ToString(), 
+					ChallengeModel model = new ChallengeModel(dict["id_challenge"].ToString(), 
+							          	   dict["id_user"].ToString(), 
 						 	  			   name, 
-						 	  (string)     dict["date_created"].ToString(), 
-						 	  			   ChallengeStatusString((string)dict["status"].ToString()),
+						 	               dict["date_created"].ToString(), 
+						 	  			   ChallengeStatusString(dict["status"].ToString()),
 				 	 						this,
 										   dict["id_challengee"].ToString(),
 											score					   									);

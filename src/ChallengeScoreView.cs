@@ -111,11 +111,8 @@ public class ChallengeScoreView : MonoBehaviour
 	/// </summary>
 	private void OnReceiveChallengeScore(string myscores, string opponentscores)
 	{
-		List<object> st_myscores = new List<object>();
-		List<object> st_opponentscores = new List<object>();
-		
-		st_myscores = JsonExtensions.listFromJson(myscores);
-		st_opponentscores = JsonExtensions.listFromJson(opponentscores);
+		List<object> st_myscores = JsonExtensions.listFromJson(myscores);
+		List<object> st_opponentscores = JsonExtensions.listFromJson(opponentscores);
 		
 		userScoreValue = 0;
 		userScoreOpponent = 0;
