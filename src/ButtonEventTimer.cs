@@ -40,7 +40,7 @@ public class ButtonEventTimer : MonoBehaviour
 		if (ButtonFrequencyTimer > 0)
 		{
 			// The cooldown counts down in seconds and never drops below 0.
-			ButtonFrequencyTimer = Mathf.Clamp(ButtonFrequencyTimer - (1F * Time.deltaTime), 0, ButtonFrequency);
+			ButtonFrequencyTimer = Mathf.Clamp(ButtonFrequencyTimer - Time.deltaTime, 0, ButtonFrequency);
 		}
 	}
 	

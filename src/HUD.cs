@@ -749,7 +749,7 @@ public class HUD : MonoBehaviour
 				{
 					// With bonus time the speed is scaled by bonusSec*0.15. For example, 5 s gives
 					// 0.75 times the base speed, to fit the longer run.
-					translateVector = Vector3.up * (Time.deltaTime/8) * (float)floatManager.bonusSec * 0.15f;
+					translateVector = Vector3.up * (Time.deltaTime/8) * floatManager.bonusSec * 0.15f;
 				}
 				else
 				{
@@ -762,7 +762,7 @@ public class HUD : MonoBehaviour
 			}
 			buildingObj.transform.Translate(translateVector);
 		}
-		buildingObj.transform.localScale = (Vector3)scale;
+		buildingObj.transform.localScale = scale;
 	}
 	
 	void SetMenuButton()
