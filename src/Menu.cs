@@ -295,12 +295,6 @@ public class Menu : MonoBehaviour {
 	
 	void OnTeamPage() 
 	{
-		GameObject theActivePage = null;
-		
-		if (createTeamPage.activeSelf) theActivePage = createTeamPage;
-		if (mainMenu.activeSelf) theActivePage = mainMenu;
-		
-		
 		selectedFriends.Clear();
 		teamNameInput.text = string.Empty;
 		teamNameNotice.text = string.Empty;
@@ -319,11 +313,6 @@ public class Menu : MonoBehaviour {
 	void OnHome()
 	{
 		Game.Manager.menu = MenuState.MainMenu;
-		
-		GameObject theActivePage = null;
-		
-		if (facebookConnect.activeSelf) theActivePage = facebookConnect;
-		if (teamPage.activeSelf) theActivePage = teamPage;
 		
 		Transition.manager.TransitionPage(Transition.manager.active_node, "MainMenu");
 		mapManager.mapCamera.enabled = false;
@@ -349,8 +338,8 @@ public class Menu : MonoBehaviour {
 			for(int index = 0; index < friendsPics.Count; index++)
 			{
 				friendsPics[index].enabled = true;
-				var texMat = friendsPics[index].shader;
-				friendsPics[index].material = new Material(texMat);
+				var shader = friendsPics[index].shader;
+				friendsPics[index].material = new Material(shader);
 				friendsPics[index].mainTexture = selectedFriends[index].profilePic;
 			}
 		}
@@ -550,8 +539,8 @@ public class Menu : MonoBehaviour {
 				for (int index = 0; index < friendsPics.Count; index++)
 				{
 					friendsPics[index].enabled = true;
-					var texMat = friendsPics[index].shader;
-					friendsPics[index].material = new Material(texMat);
+					var shader = friendsPics[index].shader;
+					friendsPics[index].material = new Material(shader);
 					friendsPics[index].mainTexture = selectedFriends[index].profilePic;
 				}
 				okCollider.enabled = true;
@@ -805,7 +794,6 @@ public class Menu : MonoBehaviour {
 			FacebookManager.dialogFailedEvent -= OnDialogFailed;
 			FacebookManager.dialogCompletedWithUrlEvent += OnDialogCompleted;
 			FacebookManager.dialogFailedEvent += OnDialogFailed;
-			string[] tos = new string[3] {selectedFriends[0].fbid, selectedFriends[1].fbid, selectedFriends[2].fbid};
 			// Recipients are passed as one comma-separated list of the three fbids.
 			FacebookSocial.Manager.SingleRequest("Dragon Tap", " You have been invited to join team " + teamName + " by " + FacebookSocial.Manager.currentUser.fb_Name,null, selectedFriends[0].fbid + "," + selectedFriends[1].fbid + "," + selectedFriends[2].fbid);
 
@@ -849,19 +837,19 @@ public class Menu : MonoBehaviour {
 		try{
 			char[] delimiterChars = {'?','&'};
 			string[] tokens = url.Split(delimiterChars, StringSplitOptions.RemoveEmptyEntries);
-			char[] delimiterChars1 = {'='};
+			char[] keyValueDelimiter = {'='};
 			List<string> fbIDs = new List<string>();
 
 			for(int i = 0; i < tokens.Length; i++)
 			{
-				string[] keyvalue = tokens[i].Split(delimiterChars1, StringSplitOptions.None);
+				string[] keyvalue = tokens[i].Split(keyValueDelimiter, StringSplitOptions.None);
 				string key = WWW.UnEscapeURL(keyvalue[0]);
 				if(key.Contains("to"))
 				{
 					fbIDs.Add(WWW.UnEscapeURL(keyvalue[1]));
 				}
 			}
-			string[] teammateIDs = new string[] {fbIDs[0].ToString(), fbIDs[1].ToString(), fbIDs[2].ToString()};
+			string[] teammateIDs = new string[] {fbIDs[0], fbIDs[1], fbIDs[2]};
 			WebServices.Instance.CreateTeam(teammateIDs, teamName, ReturnToTeamPage);
 		} catch (Exception ex){
 			Game.Manager.OnMessage(string.Empty, ex.ToString(), TypeofMessage.Close, null);
