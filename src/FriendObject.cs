@@ -180,17 +180,17 @@ public class FriendObject : MonoBehaviour
 			// the count stays the same.
 			if (menu.selectedFriends.Count >= maxSelectedUsers)
 			{
-				bool ininv = false;
+				bool alreadySelected = false;
 				foreach (User cu in menu.selectedFriends)
 				{
 					if (cu.fbid == currentFriend.fbid)
 					{
-						ininv = true;
+						alreadySelected = true;
 						break;
 					}
 				}
 
-				if (ininv)
+				if (alreadySelected)
 				{
 					menu.selectedFriends.Remove (currentFriend);
 					menu.selectedFriends.Add (currentFriend);
@@ -204,17 +204,17 @@ public class FriendObject : MonoBehaviour
 			}
 			else
 			{
-				bool ininv = false;
+				bool alreadySelected = false;
 				foreach (User cu in menu.selectedFriends)
 				{
 					if (cu.fbid == currentFriend.fbid)
 					{
-						ininv = true;
+						alreadySelected = true;
 						break;
 					}
 				}
 				
-				if (ininv)
+				if (alreadySelected)
 				{
 					menu.selectedFriends.Remove (currentFriend);
 				}
@@ -222,7 +222,7 @@ public class FriendObject : MonoBehaviour
 				menu.selectedFriends.Add (currentFriend);
 
 				// The search is cleared only for a newly added friend, not for a re-selection.
-				if (!ininv)
+				if (!alreadySelected)
 				{
 					menu.ClearSearch();
 				}
