@@ -190,10 +190,10 @@ public class FriendListChallenge : MonoBehaviour
 		{
 			for (int i = 0; i < friends.Count; i++)
 			{
-				if (i + (20 * currentPage) < searchResult.Count)
+				if (i + (Menu.NumberOfFriends * currentPage) < searchResult.Count)
 				{
 					friends[i].gameObject.SetActive(true);				
-					friends[i].currentFriend = searchResult[i + (20 * currentPage)];
+					friends[i].currentFriend = searchResult[i + (Menu.NumberOfFriends * currentPage)];
 					friends[i].Initialize();
 					
 					if (selectedFriends.Count == 0)
@@ -209,11 +209,11 @@ public class FriendListChallenge : MonoBehaviour
 		else {
 			for (int i = 0; i < friends.Count; i++)
 	        {
-	            if (i + (20 * currentPage) < availableFriends.Count)
+	            if (i + (Menu.NumberOfFriends * currentPage) < availableFriends.Count)
 	            {
 	                friends[i].gameObject.SetActive(true);
-					friends[i].index = i + (20 * currentPage);
-					friends[i].currentFriend = availableFriends[i + (20 * currentPage)];
+					friends[i].index = i + (Menu.NumberOfFriends * currentPage);
+					friends[i].currentFriend = availableFriends[i + (Menu.NumberOfFriends * currentPage)];
 					friends[i].Initialize();
 					
 					if (selectedFriends.Count == 0)
@@ -298,14 +298,14 @@ public class FriendListChallenge : MonoBehaviour
 		{
             for (int i = 0; i < friends.Count; i++)
             {
-				if (i + (20 * currentPage) < searchResult.Count)
+				if (i + (Menu.NumberOfFriends * currentPage) < searchResult.Count)
 		        {
-	                friends[i].currentFriend = searchResult[i + (20 * currentPage)];
+	                friends[i].currentFriend = searchResult[i + (Menu.NumberOfFriends * currentPage)];
 					friends[i].gameObject.SetActive(true);
 					
 					friends[i].Initialize();
 					
-					if (!selectedFriends.Contains(searchResult[i + (20 * currentPage)]))
+					if (!selectedFriends.Contains(searchResult[i + (Menu.NumberOfFriends * currentPage)]))
 						friends[i].checkBox.isChecked = false;
 					else
 						friends[i].checkBox.isChecked = true;
@@ -333,18 +333,18 @@ public class FriendListChallenge : MonoBehaviour
 			
 			for (int i = 0; i < friends.Count; i++)
 			{
-				if (i + (20 * currentPage) < availableFriends.Count)
+				if (i + (Menu.NumberOfFriends * currentPage) < availableFriends.Count)
 				{
 					friends[i].gameObject.SetActive(true);
-					friends[i].index = i + (20 * currentPage);
-					friends[i].currentFriend = availableFriends[i + (20 * currentPage)];
+					friends[i].index = i + (Menu.NumberOfFriends * currentPage);
+					friends[i].currentFriend = availableFriends[i + (Menu.NumberOfFriends * currentPage)];
 					friends[i].Initialize();
 			
 					if (selectedFriends.Count == 0)
 						friends[i].checkBox.isChecked = false;
 					else
 					{
-						if (!selectedFriends.Contains(availableFriends[i + (20 * currentPage)]))
+						if (!selectedFriends.Contains(availableFriends[i + (Menu.NumberOfFriends * currentPage)]))
 							friends[i].checkBox.isChecked = false;
 						else
 							friends[i].checkBox.isChecked = true;
@@ -372,18 +372,18 @@ public class FriendListChallenge : MonoBehaviour
 			// This is the last page index, using integer division. For example, 41 results gives
 			// (41 - 1) / 20 = 2. With 0 available friends, -1 / 20 is 0 in C#, so the page stays
 			// 0.
-			if (currentPage > Mathf.RoundToInt((searchResult.Count - 1) / 20))
+			if (currentPage > Mathf.RoundToInt((searchResult.Count - 1) / Menu.NumberOfFriends))
 				currentPage--;
 
 	        for (int i = 0; i < friends.Count; i++)
 	        {
-	            if (i + (20 * currentPage) < searchResult.Count)
+	            if (i + (Menu.NumberOfFriends * currentPage) < searchResult.Count)
 	            {
 	                friends[i].gameObject.SetActive(true);		
-					friends[i].currentFriend = searchResult[i + (20 * currentPage)];
+					friends[i].currentFriend = searchResult[i + (Menu.NumberOfFriends * currentPage)];
 					friends[i].Initialize();
 					
-					if (!selectedFriends.Contains(searchResult[i + (20 * currentPage)]))
+					if (!selectedFriends.Contains(searchResult[i + (Menu.NumberOfFriends * currentPage)]))
 						friends[i].checkBox.isChecked = false;
 					else
 						friends[i].checkBox.isChecked = true;
@@ -397,18 +397,18 @@ public class FriendListChallenge : MonoBehaviour
 	    }
 	    else
 	    {
-        	if (currentPage > Mathf.RoundToInt((availableFriends.Count - 1) / 20))
+        	if (currentPage > Mathf.RoundToInt((availableFriends.Count - 1) / Menu.NumberOfFriends))
 				currentPage--;
 			
 	        for (int i = 0; i < friends.Count; i++)
 	        {
-	            if (i + (20 * currentPage) < availableFriends.Count)
+	            if (i + (Menu.NumberOfFriends * currentPage) < availableFriends.Count)
 	            {
 	                friends[i].gameObject.SetActive(true);	
-					friends[i].currentFriend = availableFriends[i + (20 * currentPage)];
+					friends[i].currentFriend = availableFriends[i + (Menu.NumberOfFriends * currentPage)];
 					friends[i].Initialize();
 			
-					if (!selectedFriends.Contains(availableFriends[i + (20 * currentPage)]))
+					if (!selectedFriends.Contains(availableFriends[i + (Menu.NumberOfFriends * currentPage)]))
 						friends[i].checkBox.isChecked = false;
 					else
 						friends[i].checkBox.isChecked = true;
@@ -439,13 +439,13 @@ public class FriendListChallenge : MonoBehaviour
 	    {
 	        for (int i = 0; i < friends.Count; i++)
 	        {
-	            if (i + (20 * currentPage) < searchResult.Count)
+	            if (i + (Menu.NumberOfFriends * currentPage) < searchResult.Count)
 	            {
 	                friends[i].gameObject.SetActive(true);	
-					friends[i].currentFriend = searchResult[i + (20 * currentPage)];
+					friends[i].currentFriend = searchResult[i + (Menu.NumberOfFriends * currentPage)];
 					friends[i].Initialize();
 
-					if (!selectedFriends.Contains(searchResult[i + (20 * currentPage)]))
+					if (!selectedFriends.Contains(searchResult[i + (Menu.NumberOfFriends * currentPage)]))
 						friends[i].checkBox.isChecked = false;
 					else
 						friends[i].checkBox.isChecked = true;
@@ -461,13 +461,13 @@ public class FriendListChallenge : MonoBehaviour
 	    {
 	        for (int i = 0; i < friends.Count; i++)
 	        {
-	            if (i + (20 * currentPage) < availableFriends.Count)
+	            if (i + (Menu.NumberOfFriends * currentPage) < availableFriends.Count)
 	            {
 	                friends[i].gameObject.SetActive(true);
-					friends[i].currentFriend = availableFriends[i + (20 * currentPage)];
+					friends[i].currentFriend = availableFriends[i + (Menu.NumberOfFriends * currentPage)];
 					friends[i].Initialize();
 
-					if (!selectedFriends.Contains(availableFriends[i + (20 * currentPage)]))
+					if (!selectedFriends.Contains(availableFriends[i + (Menu.NumberOfFriends * currentPage)]))
 						friends[i].checkBox.isChecked = false;
 					else
 						friends[i].checkBox.isChecked = true;

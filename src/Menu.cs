@@ -10,10 +10,10 @@ using Debug = UnityEngine.Debug;
 public class Menu : MonoBehaviour {
 
 	/// <summary>
-	/// Page size of the friend picker; page p shows list entries p*20 to p*20+19, so page 2 starts
-	/// at entry 40.
+	/// Page size of the friend pickers (this one and FriendListChallenge); page p shows list entries
+	/// p*20 to p*20+19, so page 2 starts at entry 40.
 	/// </summary>
-	private const int NumberOfFriends = 20;
+	public const int NumberOfFriends = 20;
 
 	// objects
 	public ChallengeManager challengeManager;
