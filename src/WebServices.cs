@@ -115,17 +115,17 @@ public class WebServices : MonoBehaviour
 			done(Convert.ToBoolean(reply["ok"]), reply);
 	}
 	
-	static string S(Dictionary<string, object> d, string key)
+	static string GetString(Dictionary<string, object> d, string key)
 	{
 		return d.ContainsKey(key) && d[key] != null ? d[key].ToString() : string.Empty;
 	}
 	
-	static int I(Dictionary<string, object> d, string key)
+	static int GetInt(Dictionary<string, object> d, string key)
 	{
 		return d.ContainsKey(key) && d[key] != null ? Convert.ToInt32(d[key]) : 0;
 	}
 	
-	static bool B(Dictionary<string, object> d, string key)
+	static bool GetBool(Dictionary<string, object> d, string key)
 	{
 		return d.ContainsKey(key) && d[key] != null && Convert.ToBoolean(d[key]);
 	}
@@ -134,9 +134,9 @@ public class WebServices : MonoBehaviour
 	{
 		Dictionary<string, object> d = (Dictionary<string, object>)o;
 		User u = new User();
-		u.fbid = S(d, "fbid");
-		u.fb_firstName = S(d, "fname");
-		u.fb_lastName = S(d, "lname");
+		u.fbid = GetString(d, "fbid");
+		u.fb_firstName = GetString(d, "fname");
+		u.fb_lastName = GetString(d, "lname");
 		u.fb_Name = (u.fb_firstName + " " + u.fb_lastName).Trim();
 		u.picUrl = "http://graph.facebook.com/" + u.fbid + "/picture";
 		return u;
@@ -149,7 +149,7 @@ public class WebServices : MonoBehaviour
 		WWWForm form = new WWWForm();
 		foreach(KeyValuePair<string, string> pair in data)
 			form.AddField(pair.Key, pair.Value ?? string.Empty);
-		Send("save_user", form, (ok, r) => callback(ok, S(r, "message")));
+		Send("save_user", form, (ok, r) => callback(ok, GetString(r, "message")));
 	}
 	
 	/// <summary>
@@ -160,7 +160,7 @@ public class WebServices : MonoBehaviour
 		Send("get_score", Form(), (ok, r) =>
 		{
 			if(ok)
-				callback(S(r, "highest"), S(r, "mine"), S(r, "rank"));
+				callback(GetString(r, "highest"), GetString(r, "mine"), GetString(r, "rank"));
 		});
 	}
 	
@@ -172,18 +172,18 @@ public class WebServices : MonoBehaviour
 		Send("post_score", Form("score", score.ToString(), "type", type, "id_team", teamID), (ok, r) =>
 		{
 			if(callback != null)
-				callback(ok, ok ? S(r, "top_score") : S(r, "message"), B(r, "can_play"));
+				callback(ok, ok ? GetString(r, "top_score") : GetString(r, "message"), GetBool(r, "can_play"));
 		});
 	}
 	
 	public void GetSoloLeaderboard(Action<bool, string, string> callback)
 	{
-		Send("solo_board", Form(), (ok, r) => callback(ok, S(r, "rows"), S(r, "rank")));
+		Send("solo_board", Form(), (ok, r) => callback(ok, GetString(r, "rows"), GetString(r, "rank")));
 	}
 	
 	public void GetTeamLeaderboard(Action<bool, string, string> callback)
 	{
-		Send("team_board", Form(), (ok, r) => callback(ok, S(r, "rows"), S(r, "rank")));
+		Send("team_board", Form(), (ok, r) => callback(ok, GetString(r, "rows"), GetString(r, "rank")));
 	}
 	#endregion
 	
@@ -200,9 +200,9 @@ public class WebServices : MonoBehaviour
 			foreach(object o in (List<object>)r["messages"])
 			{
 				Dictionary<string, object> m = (Dictionary<string, object>)o;
-				bool read = B(m, "read");
-				messages.Add(new WebServicesMessages(S(m, "id_message"), S(m, "id_from"), S(m, "type"), S(m, "fname"), S(m, "lname"), S(m, "name"),
-					S(m, "message"), S(m, "id_team"), read, S(m, "id_challenge"), S(m, "gametype"), S(m, "messagetype")));
+				bool read = GetBool(m, "read");
+				messages.Add(new WebServicesMessages(GetString(m, "id_message"), GetString(m, "id_from"), GetString(m, "type"), GetString(m, "fname"), GetString(m, "lname"), GetString(m, "name"),
+					GetString(m, "message"), GetString(m, "id_team"), read, GetString(m, "id_challenge"), GetString(m, "gametype"), GetString(m, "messagetype")));
 				if(!read)
 					messageCount++;
 			}
@@ -235,9 +235,9 @@ public class WebServices : MonoBehaviour
 				foreach(object o in (List<object>)r["teams"])
 				{
 					Dictionary<string, object> t = (Dictionary<string, object>)o;
-					WebServicesTeams team = new WebServicesTeams(S(t, "id_team"), S(t, "name"), I(t, "top_score"), S(t, "date_created"),
-						(TeamStatus)Enum.Parse(typeof(TeamStatus), S(t, "status")));
-					team.rank = S(t, "rank");
+					WebServicesTeams team = new WebServicesTeams(GetString(t, "id_team"), GetString(t, "name"), GetInt(t, "top_score"), GetString(t, "date_created"),
+						(TeamStatus)Enum.Parse(typeof(TeamStatus), GetString(t, "status")));
+					team.rank = GetString(t, "rank");
 					team.owner = ToUser(t["owner"]);
 					foreach(object m in (List<object>)t["members"])
 						team.members.Add(ToUser(m));
@@ -254,12 +254,12 @@ public class WebServices : MonoBehaviour
 	
 	public void CheckTeamNameAvailable(string name, Action<bool, string> callback)
 	{
-		Send("check_team_name", Form("name", name), (ok, r) => callback(ok, S(r, "message")));
+		Send("check_team_name", Form("name", name), (ok, r) => callback(ok, GetString(r, "message")));
 	}
 	
 	public void CreateTeam(string[] ids, string name, Action<bool, string> callback)
 	{
-		Send("create_team", WithFriends(Form("name", name, "members", string.Join(",", ids)), ids), (ok, r) => callback(ok, S(r, "message")));
+		Send("create_team", WithFriends(Form("name", name, "members", string.Join(",", ids)), ids), (ok, r) => callback(ok, GetString(r, "message")));
 	}
 	
 	public void InviteAction(string teamID, InviteAction action)
@@ -273,7 +273,7 @@ public class WebServices : MonoBehaviour
 	public void ReplaceTeamMember(string teamID, string oldMemberID, string newMemberID, Action<bool, string> callback)
 	{
 		Send("replace_member", WithFriends(Form("id_team", teamID, "old_member", oldMemberID, "new_member", newMemberID), newMemberID),
-			(ok, r) => callback(ok, S(r, "message")));
+			(ok, r) => callback(ok, GetString(r, "message")));
 	}
 	
 	/// <summary>
@@ -281,7 +281,7 @@ public class WebServices : MonoBehaviour
 	/// </summary>
 	public IEnumerator _GetTeamScore(string teamID, Action<bool, string, string, string> callback)
 	{
-		return Request("team_score", Form("id_team", teamID), (ok, r) => callback(ok, S(r, "highest"), S(r, "score"), S(r, "rank")));
+		return Request("team_score", Form("id_team", teamID), (ok, r) => callback(ok, GetString(r, "highest"), GetString(r, "score"), GetString(r, "rank")));
 	}
 	
 	/// <summary>
@@ -290,7 +290,7 @@ public class WebServices : MonoBehaviour
 	public void CanUserPlay(GameType type, string teamID, string challengeID, Action<bool, int, string> callback)
 	{
 		Send("can_play", Form("gametype", type.ToString(), "id_team", teamID, "id_challenge", challengeID), (ok, r) =>
-			callback(ok && B(r, "can_play"), I(r, "opponent_score"), S(r, "message")));
+			callback(ok && GetBool(r, "can_play"), GetInt(r, "opponent_score"), GetString(r, "message")));
 	}
 	#endregion
 	
@@ -318,9 +318,9 @@ public class WebServices : MonoBehaviour
 		Send("user_challenges", Form("type", type.ToString()), (ok, r) =>
 		{
 			if(ok)
-				onReceived(S(r, "challenges"));
+				onReceived(GetString(r, "challenges"));
 			else
-				onFailed(S(r, "message"));
+				onFailed(GetString(r, "message"));
 		});
 	}
 	
@@ -332,18 +332,18 @@ public class WebServices : MonoBehaviour
 		Send("challenge_scores", Form("id_challenge", challengeID), (ok, r) =>
 		{
 			if(ok)
-				callback(S(r, "mine"), S(r, "theirs"));
+				callback(GetString(r, "mine"), GetString(r, "theirs"));
 		});
 	}
 	
 	public void GetChallengedFriends(Action<bool, string> callback)
 	{
-		Send("challenged_friends", Form(), (ok, r) => callback(ok, S(r, "ids")));
+		Send("challenged_friends", Form(), (ok, r) => callback(ok, GetString(r, "ids")));
 	}
 	
 	public void GetRandomPlayer(Action<bool, string, string, string> callback)
 	{
-		Send("random_player", Form(), (ok, r) => callback(ok, S(r, "name"), S(r, "id_opponent"), S(r, "top_score")));
+		Send("random_player", Form(), (ok, r) => callback(ok, GetString(r, "name"), GetString(r, "id_opponent"), GetString(r, "top_score")));
 	}
 	
 	/// <summary>
@@ -353,7 +353,7 @@ public class WebServices : MonoBehaviour
 	{
 		Send("save_challenge_score", Form("id_challenge", challengeID, "score", score.ToString(), "taps", taps.ToString(), "ten", ten.ToString(),
 			"six", six.ToString(), "three", three.ToString(), "ok", okTaps.ToString(), "good", good.ToString(), "perfect", perfect.ToString()),
-			(ok, r) => callback(ok, S(r, "message"), B(r, "can_play")));
+			(ok, r) => callback(ok, GetString(r, "message"), GetBool(r, "can_play")));
 	}
 	#endregion
 	
@@ -363,7 +363,7 @@ public class WebServices : MonoBehaviour
 		Send("qr_bonus", Form(), (ok, r) =>
 		{
 			if(ok)
-				Game.Manager.teamBonusSeconds = I(r, "seconds");
+				Game.Manager.teamBonusSeconds = GetInt(r, "seconds");
 			callback(ok);
 		});
 	}
@@ -373,7 +373,7 @@ public class WebServices : MonoBehaviour
 		Send("user_bonus", Form(), (ok, r) =>
 		{
 			if(ok)
-				Game.Manager.bonusSeconds = I(r, "seconds");
+				Game.Manager.bonusSeconds = GetInt(r, "seconds");
 			callback(ok);
 		});
 	}
@@ -401,7 +401,7 @@ public class WebServices : MonoBehaviour
 	/// </summary>
 	public void SaveQRCode(string code, Action<bool, string> callback)
 	{
-		Send("save_qr_code", Form("code", code), (ok, r) => callback(ok, S(r, "message")));
+		Send("save_qr_code", Form("code", code), (ok, r) => callback(ok, GetString(r, "message")));
 	}
 	#endregion
 }
